@@ -80,7 +80,7 @@ namespace RalmeDor
         {
             bool? result = null;
             DistributedProductInfoModel model = new DistributedProductInfoModel();
-            var list = await model.GetDistributedProductInfoList();
+            var list = await model.GetDistributedProductInfoList(CancellationToken.None);
             if (list == null || list.Count == 0)
             {
                 return null;

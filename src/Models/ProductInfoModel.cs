@@ -95,7 +95,7 @@ namespace RalmeDor.Models
 
             System.Xml.XmlDocument xmlDocument = null;
             LogHelper.Info($"WorkType {workType.ToString()}");
-            if (workType == WorkType.Install)
+            if (workType == WorkType.Download)
             {
                 if (AppConstants.LoadUIConfigFile == true)
                 {
