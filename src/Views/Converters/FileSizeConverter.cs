@@ -7,6 +7,12 @@ namespace RalmeDor.Views.Converters
     {
         public Object Convert(Object[] values, Type targetType, Object parameter, System.Globalization.CultureInfo culture)
         {
+            if (Array.IndexOf(values, System.Windows.DependencyProperty.UnsetValue) >= 0)
+            {
+                // DataGridのセル生成中はバインディングの値がまだない。
+                return System.Windows.DependencyProperty.UnsetValue;
+            }
+
             Object value = values[0];
             Object language = values[1];
 
