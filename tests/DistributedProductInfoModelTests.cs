@@ -1,6 +1,5 @@
 using System;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -13,32 +12,14 @@ namespace RalmeDor.Tests
     public class DistributedProductInfoModelTests
     {
         /// <summary>
-        /// 127.0.0.1 で1回だけ応答する配信サーバを立て、そのURLで配信製品情報を取得する。
+        /// 127.0.0.1 の配信サーバから配信製品情報を取得する。
         /// </summary>
         private static async Task<System.Collections.Generic.List<Models.Data.DistributedProductInfo>> GetListFrom(HttpStatusCode statusCode, string body)
         {
-            var tcpListener = new TcpListener(IPAddress.Loopback, 0);
-            tcpListener.Start();
-            int port = ((IPEndPoint)tcpListener.LocalEndpoint).Port;
-            tcpListener.Stop();
-
-            using (var listener = new HttpListener())
+            using (var server = new LocalHttpServer(path => Encoding.UTF8.GetBytes(body), statusCode))
             {
-                listener.Prefixes.Add($"http://127.0.0.1:{port}/");
-                listener.Start();
-                Task serverTask = listener.GetContextAsync().ContinueWith(contextTask =>
-                {
-                    HttpListenerResponse response = contextTask.Result.Response;
-                    response.StatusCode = (int)statusCode;
-                    byte[] bytes = Encoding.UTF8.GetBytes(body);
-                    response.OutputStream.Write(bytes, 0, bytes.Length);
-                    response.Close();
-                });
-
-                AppConstants.DistributionServerURL = $"http://127.0.0.1:{port}/DriverUpdateInfo?PR=IR";
-                var list = await new DistributedProductInfoModel().GetDistributedProductInfoList(CancellationToken.None);
-                await serverTask;
-                return list;
+                AppConstants.DistributionServerURL = $"{server.BaseUrl}/DriverUpdateInfo?PR=IR";
+                return await new DistributedProductInfoModel().GetDistributedProductInfoList(CancellationToken.None);
             }
         }
 
