@@ -185,7 +185,10 @@ namespace RalmeDor.Models
                         response.EnsureSuccessStatusCode();
                         using (var downloadStream = await response.Content.ReadAsStreamAsync())
                         {
-                            downloadStream.ReadTimeout =  (int)AppConstants.SecondsTimeOutGetDistributedProductInfo.TotalMilliseconds;
+                            if (downloadStream.CanTimeout)
+                            {
+                                downloadStream.ReadTimeout =  (int)AppConstants.SecondsTimeOutGetDistributedProductInfo.TotalMilliseconds;
+                            }
 
                             if (progress == null || allFileTotalBytes <= 0)
                             {
