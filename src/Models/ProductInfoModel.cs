@@ -153,7 +153,7 @@ namespace RalmeDor.Models
             System.Xml.XmlDocument xmlDocument = null;
             foreach (var distributedProductInfoItem in distributedProductInfoList)
             {
-                if (distributedProductInfoItem.NameForDriverUpdate.StartsWith(keyNameForDriverUpdate))
+                if (distributedProductInfoItem.NameForDriverUpdate == keyNameForDriverUpdate)
                 {
                     uri = new Uri(distributedProductInfoItem.DriverLocation);
                     break;
