@@ -15,8 +15,8 @@ namespace RalmeDor.Tests
         private readonly Func<string, byte[]> _bodyOf;
         private readonly HttpStatusCode _statusCode;
 
-        /// <param name="bodyOf">パスから本文を返す。<c>null</c>なら404を返す。</param>
-        /// <param name="statusCode">本文を返すときの状態コード。</param>
+        /// <param name="bodyOf">パスから本文を返す。</param>
+        /// <param name="statusCode">応答の状態コード。</param>
         public LocalHttpServer(Func<string, byte[]> bodyOf, HttpStatusCode statusCode = HttpStatusCode.OK)
         {
             _bodyOf = bodyOf;
@@ -44,8 +44,8 @@ namespace RalmeDor.Tests
                     HttpListenerContext context = await _listener.GetContextAsync();
                     RequestedPathList.Add(context.Request.Url.AbsolutePath);
                     byte[] body = _bodyOf(context.Request.Url.AbsolutePath);
-                    context.Response.StatusCode = body == null ? (int)HttpStatusCode.NotFound : (int)_statusCode;
-                    context.Response.OutputStream.Write(body ?? new byte[0], 0, body?.Length ?? 0);
+                    context.Response.StatusCode = (int)_statusCode;
+                    context.Response.OutputStream.Write(body, 0, body.Length);
                     context.Response.Close();
                 }
             }
