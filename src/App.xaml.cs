@@ -89,7 +89,7 @@ namespace RalmeDor
             {
                 if (distribution.NameForDriverUpdate == "RalmeDor")
                 {
-                    bool? judge = InstallHelper.IsUpperVersion(distribution.DriverVersion, "1.0.0.0");
+                    bool? judge = InstallHelper.IsUpperVersion(distribution.DriverVersion, AppInfo.AppVersion);
                     if (judge == true)
                     {
                         LogHelper.Debug("The latest version has been distributed.");

@@ -107,11 +107,11 @@ namespace RalmeDor.Models
                 }
                 else
                 {
-                    string appVersionFormat = "1.0.0".Replace('.', '_');
+                    string appVersionFormat = AppInfo.SupportedUiConfigVersion.Replace('.', '_');
                     string keyNameForDriverUpdate;
                     if (String.IsNullOrEmpty(AppConstants.OptionValue))
                     {
-                        keyNameForDriverUpdate = $"{"RalmeDor_UI_Config"}_{appVersionFormat}";
+                        keyNameForDriverUpdate = $"{AppConstants.RalmeDorUIConfig}_{appVersionFormat}";
                     }
                     else
                     {
@@ -120,7 +120,7 @@ namespace RalmeDor.Models
                         {
                             return null;
                         }
-                        keyNameForDriverUpdate = $"{"RalmeDor_UI_Config"}_{appVersionFormat}_x_{decodedStringFromOptionValue}";
+                        keyNameForDriverUpdate = $"{AppConstants.RalmeDorUIConfig}_{appVersionFormat}_x_{decodedStringFromOptionValue}";
                     }
                     xmlDocument = await GetConfigFromServer(keyNameForDriverUpdate, distributedProductInfoList, cancellationToken);
                 }
@@ -139,8 +139,8 @@ namespace RalmeDor.Models
                 else
                 {
                     //Download from Server
-                    string appVersionFormat = "1.0.0".Replace('.', '_');
-                    var keyNameForDriverUpdate = $"{"RalmeDor_Updater_Config"}_{appVersionFormat}";
+                    string appVersionFormat = AppInfo.SupportedUpdaterConfigVersion.Replace('.', '_');
+                    var keyNameForDriverUpdate = $"{AppConstants.RalmeDorUpdaterConfig}_{appVersionFormat}";
                     xmlDocument = await GetConfigFromServer(keyNameForDriverUpdate, distributedProductInfoList, cancellationToken);
                 }
             }

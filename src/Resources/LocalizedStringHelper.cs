@@ -89,7 +89,7 @@ namespace RalmeDor.Resources
         {
             if (string.IsNullOrWhiteSpace(languageTag))
             {
-                languageTag = "en";
+                languageTag = AppInfo.SupportedLanguageTag.English;
             }
 
             ResourceDictionary resourceDictionary = new ResourceDictionary()

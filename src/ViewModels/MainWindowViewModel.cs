@@ -339,13 +339,13 @@ namespace RalmeDor.ViewModels
             LanguageTagDescriptionDict =
                 new Dictionary<string, string>
                 {
-                    { "en", MessageHelper.GetMessage(LocalizedStringKey.English) },
-                    { "de", MessageHelper.GetMessage(LocalizedStringKey.German) },
-                    { "es", MessageHelper.GetMessage(LocalizedStringKey.Spanish) },
-                    { "fr", MessageHelper.GetMessage(LocalizedStringKey.French) },
-                    { "ja", MessageHelper.GetMessage(LocalizedStringKey.Japanese) },
-                    { "zh-Hant", MessageHelper.GetMessage(LocalizedStringKey.TraditionalChinese) },
-                    { "zh-Hans", MessageHelper.GetMessage(LocalizedStringKey.SimplifiedChinese) },
+                    { AppInfo.SupportedLanguageTag.English, MessageHelper.GetMessage(LocalizedStringKey.English) },
+                    { AppInfo.SupportedLanguageTag.German, MessageHelper.GetMessage(LocalizedStringKey.German) },
+                    { AppInfo.SupportedLanguageTag.Spanish, MessageHelper.GetMessage(LocalizedStringKey.Spanish) },
+                    { AppInfo.SupportedLanguageTag.French, MessageHelper.GetMessage(LocalizedStringKey.French) },
+                    { AppInfo.SupportedLanguageTag.Japanese, MessageHelper.GetMessage(LocalizedStringKey.Japanese) },
+                    { AppInfo.SupportedLanguageTag.TraditionalChinese, MessageHelper.GetMessage(LocalizedStringKey.TraditionalChinese) },
+                    { AppInfo.SupportedLanguageTag.SimplifiedChinese, MessageHelper.GetMessage(LocalizedStringKey.SimplifiedChinese) },
                 };
         }
 
@@ -356,7 +356,7 @@ namespace RalmeDor.ViewModels
             // 現在のシステムロケールが対応する言語設定にない場合は英語にする
             if (!_languageTagDescriptionDict.ContainsKey(languageTag))
             {
-                return "en";
+                return AppInfo.SupportedLanguageTag.English;
             }
 
             return languageTag;

@@ -2,6 +2,7 @@ namespace RalmeDor.Views.Converters
 {
     using System;
     using System.Windows.Data;
+    using RalmeDor.Models.Commons;
 
     public class FileSizeConverter : IMultiValueConverter
     {
@@ -26,7 +27,7 @@ namespace RalmeDor.Views.Converters
 
             string prefixMb = "MB";
             string prefixKb = "KB";
-            if ((string)language == "fr")
+            if ((string)language == AppInfo.SupportedLanguageTag.French)
             {
                 prefixMb = "Mo";
                 prefixKb = "Ko";
