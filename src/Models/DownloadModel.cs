@@ -50,8 +50,7 @@ namespace RalmeDor.Models
 
                         if (!IsAlreadyDownloaded(distributedProductInfo, downloadInfoList, tmpFilePath))
                         {
-                            var filePath = Path.Combine(tmpDirectoryPath, distributedProductInfo.GetFileName());
-                            using (var fileStream = new FileStream(filePath, FileMode.Create, FileAccess.Write, FileShare.None))
+                            using (var fileStream = new FileStream(tmpFilePath, FileMode.Create, FileAccess.Write, FileShare.None))
                             {
                                 if (!await DownloadAsync(new Uri(distributedProductInfo.DriverLocation), fileStream,
                                         progress, downloadedBytes, allFileTotalBytes, cancellationTokenSource.Token))

@@ -94,7 +94,7 @@ namespace RalmeDor.Models
             XmlDocumentModel xmlDocumentModel = new XmlDocumentModel();
 
             System.Xml.XmlDocument xmlDocument = null;
-            LogHelper.Info($"WorkType {workType.ToString()}");
+            LogHelper.Info($"WorkType {workType}");
             if (workType == WorkType.Download)
             {
                 if (AppConstants.LoadUIConfigFile == true)

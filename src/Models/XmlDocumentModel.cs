@@ -433,7 +433,7 @@ namespace RalmeDor.Models
                 contentNode.SetAttribute(@"driver_version", info.DriverVersion);
                 var uri = new Uri(info.DriverLocation);
                 contentNode.SetAttribute(@"file_name", uri.Segments.Last());
-                contentNode.SetAttribute(@"driver_size", info.DriverSize.ToString());
+                contentNode.SetAttribute(@"driver_size", info.DriverSize);
                 downloadNode.AppendChild(contentNode);
             }
 

@@ -147,7 +147,7 @@ namespace RalmeDor.Models.Commons
                     else
                     {
                         // 正常値。
-                        SecondsTimeOutGetDistributedProductInfo = TimeSpan.FromSeconds((int)hoursTimeOutGetDistributedProductInfo);
+                        SecondsTimeOutGetDistributedProductInfo = TimeSpan.FromSeconds(hoursTimeOutGetDistributedProductInfo);
                     }
                 }
                 else

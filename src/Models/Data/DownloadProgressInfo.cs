@@ -44,10 +44,10 @@ namespace RalmeDor.Models.Data
             get
             {
                 // MByteに変換。
-                double totalByteMByte = (double)this.TotalBytes / 1000000;
+                double totalByteMByte = this.TotalBytes / 1000000;
 
                 // MByteに変換。
-                double allFileTotalByteMByte = (double)this.AllFileTotalBytes / 1000000;
+                double allFileTotalByteMByte = this.AllFileTotalBytes / 1000000;
 
                 return string.Format("{0} / {1} {2}", totalByteMByte.ToString(@"F2"), allFileTotalByteMByte.ToString(@"F2"), MessageHelper.GetMessage(LocalizedStringKey.MegaByte));
             }
