@@ -13,7 +13,7 @@ namespace RalmeDor
     /// </summary>
     public partial class App : Application
     {
-        private static Mutex s_Mutex;
+        private static Mutex s_mutex;
         [STAThread]
         public static void Main()
         {
@@ -66,11 +66,11 @@ namespace RalmeDor
         {
             bool result = false;
             string mutexName = string.Format("Global\\{0}", "MivoTro");
-            s_Mutex = new System.Threading.Mutex(false, mutexName);
-            if (!s_Mutex.WaitOne(0, false))
+            s_mutex = new System.Threading.Mutex(false, mutexName);
+            if (!s_mutex.WaitOne(0, false))
             {
-                s_Mutex.Close();
-                s_Mutex = null;
+                s_mutex.Close();
+                s_mutex = null;
                 result = true;
             }
             return result;

@@ -33,13 +33,13 @@ namespace RalmeDor.Models
                 return null;
             }
 
-            var WebInstallerInfo = await GetWebInstallerInfo(_workType, distributedProductInfoList, cancellationTokenSource.Token);
-            if (WebInstallerInfo == null)
+            var webInstallerInfo = await GetWebInstallerInfo(_workType, distributedProductInfoList, cancellationTokenSource.Token);
+            if (webInstallerInfo == null)
             {
                 return null;
             }
 
-            return MakeProductInfoList(mainWindowViewModel, WebInstallerInfo, distributedProductInfoList);
+            return MakeProductInfoList(mainWindowViewModel, webInstallerInfo, distributedProductInfoList);
         }
 
         private List<ProductInfo> MakeProductInfoList(MainWindowViewModel mainWindowViewModel,

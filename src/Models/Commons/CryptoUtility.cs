@@ -16,10 +16,10 @@ namespace RalmeDor.Models.Commons
         /// <summary>
         /// 指定した平文文字列をAES暗号化し、Base64文字列で得る。
         /// </summary>
-        /// <param name="plain_text">暗号化対象文字列。</param>
+        /// <param name="plainText">暗号化対象文字列。</param>
         /// <returns>Base64文字列での暗号文。</returns>
         /// <remarks>AES暗号化及びBase64エンコード処理で例外が発生した場合はnullを返す。</remarks>
-        public static string AesEncrypt(string plain_text)
+        public static string AesEncrypt(string plainText)
         {
             string value = null;
 
@@ -38,7 +38,7 @@ namespace RalmeDor.Models.Commons
                                 // 暗号化処理実施。
                                 using (var sw = new StreamWriter(cs))
                                 {
-                                    sw.Write(plain_text);
+                                    sw.Write(plainText);
                                 }
 
                                 value = Convert.ToBase64String(memoryStream.ToArray());
@@ -58,16 +58,16 @@ namespace RalmeDor.Models.Commons
         /// <summary>
         /// 指定したBase64文字列をAES復号化し、平文文字列で得る。
         /// </summary>
-        /// <param name="base64_text">Base64文字列での暗号文。</param>
+        /// <param name="base64Text">Base64文字列での暗号文。</param>
         /// <returns>暗号化対象文字列。</returns>
         /// <remarks>AES復号化及びBase64デコード処理で例外が発生した場合はnullを返す。</remarks>
-        public static string AesDecrypt(string base64_text)
+        public static string AesDecrypt(string base64Text)
         {
             string value = null;
 
             try
             {
-                byte[] bytes = Convert.FromBase64String(base64_text);
+                byte[] bytes = Convert.FromBase64String(base64Text);
 
                 // AESの初期化。
                 using (Aes aes = Aes.Create())

@@ -18,7 +18,7 @@ namespace RalmeDor.ViewModels.Data
             Update
         }
 
-        private const string _unsupported = "-";
+        private const string c_unsupported = "-";
         private readonly MainWindowViewModel _mainWindowViewModel;
         private readonly Package _packageConfig;
         private readonly Content _contentConfig;
@@ -128,7 +128,7 @@ namespace RalmeDor.ViewModels.Data
             switch (_installStatus)
             {
                 case InstallStatus.Unsupported:
-                    InstallStatusText = _unsupported;
+                    InstallStatusText = c_unsupported;
                     break;
                 case InstallStatus.Installed:
                     InstallStatusText = MessageHelper.GetMessage(LocalizedStringKey.InstallStatusInstalled);
