@@ -142,21 +142,21 @@ namespace RalmeDor.Models
             var isAlreadyDownloaded = false;
             foreach (var item in downloadInfoList)
             {
-                foreach (var willDownloadItem in item.DownloadedContentList)
+                foreach (var downloadedFile in item.DownloadedContentList)
                 {
-                    if (willDownloadItem == null)
+                    if (downloadedFile == null)
                     {
                         continue;
                     }
 
-                    if (distributedProductInfo.NameForDriverUpdate == willDownloadItem.NameForDriverUpdate
-                        && distributedProductInfo.DriverVersion == willDownloadItem.DriverVersion
-                        && distributedProductInfo.GetFileName() == willDownloadItem.FileName
-                        && distributedProductInfo.GetBytesFileSize() == willDownloadItem.DriverSize)
+                    if (distributedProductInfo.NameForDriverUpdate == downloadedFile.NameForDriverUpdate
+                        && distributedProductInfo.DriverVersion == downloadedFile.DriverVersion
+                        && distributedProductInfo.GetFileName() == downloadedFile.FileName
+                        && distributedProductInfo.GetBytesFileSize() == downloadedFile.DriverSize)
                     {
                         var fileInfo = new FileInfo(filePath);
                         var size = Convert.ToDouble(fileInfo.Length);
-                        if (willDownloadItem.DriverSize == size)
+                        if (downloadedFile.DriverSize == size)
                         {
                             isAlreadyDownloaded = true;
                             break;

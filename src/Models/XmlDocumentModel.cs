@@ -45,14 +45,14 @@ namespace RalmeDor.Models
         /// <returns>一時ファイル情報リスト。</returns>
         public List<TemporaryFileInfo> GetTemporaryFileInfoList()
         {
-            string tempFilePath = FileHelper.GetTempDirectoryPath();
+            string tempDirectoryPath = FileHelper.GetTempDirectoryPath();
 
-            if (!Directory.Exists(tempFilePath))
+            if (!Directory.Exists(tempDirectoryPath))
             {
-                Directory.CreateDirectory(tempFilePath);
+                Directory.CreateDirectory(tempDirectoryPath);
             }
 
-            return this.ReadXmlTemporaryFileInfoList(tempFilePath);
+            return this.ReadXmlTemporaryFileInfoList(tempDirectoryPath);
         }
 
         /// <summary>

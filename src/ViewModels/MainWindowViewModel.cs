@@ -182,11 +182,11 @@ namespace RalmeDor.ViewModels
 
         #region パブリックメソッド
 
-        public void SetLanguage(ResourceDictionary stringResurce)
+        public void SetLanguage(ResourceDictionary stringResource)
         {
             //ローカリゼーションリソースを設定
             ResourceDictionary resourceDictionary = LocalizedStringHelper.GetResourceDictionary(SelectedLanguageTag);
-            stringResurce.MergedDictionaries.Add(resourceDictionary);
+            stringResource.MergedDictionaries.Add(resourceDictionary);
 
             UpdateWindow();
         }
@@ -315,8 +315,8 @@ namespace RalmeDor.ViewModels
             }
 
             // 新しい画面(進捗・製品インストール・終了)
-            DownloadProgressWindow dpw = new DownloadProgressWindow(_owner, this, _workType);
-            dpw.ShowDialog();
+            DownloadProgressWindow downloadProgressWindow = new DownloadProgressWindow(_owner, this, _workType);
+            downloadProgressWindow.ShowDialog();
         }
 
         private bool ShowDownloadProgressWindowCommand_CanExecute()
@@ -408,8 +408,8 @@ namespace RalmeDor.ViewModels
 
             if (hasFirmware && hasRcPlus)
             {
-                bool rcPlus = ExtractedProductInfoList.Any(x => x.IsDownload.Value && x.CategoryInfo == Category.Firmware);
-                bool firmware = ExtractedProductInfoList.Any(x => x.IsDownload.Value && x.CategoryInfo == Category.RCPlus);
+                bool firmware = ExtractedProductInfoList.Any(x => x.IsDownload.Value && x.CategoryInfo == Category.Firmware);
+                bool rcPlus = ExtractedProductInfoList.Any(x => x.IsDownload.Value && x.CategoryInfo == Category.RCPlus);
                 if (rcPlus != firmware)
                 {
                     recommendDownloadRCPlusAndFirmware = true;

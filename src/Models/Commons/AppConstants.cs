@@ -136,10 +136,10 @@ namespace RalmeDor.Models.Commons
                 }
 
                 // SecondsTimeOutGetDistributedProductInfo。デフォルト値を利用する。
-                if (uint.TryParse(System.Configuration.ConfigurationManager.AppSettings[@"SecondsTimeOutGetDistributedProductInfo"], out uint hoursTimeOutGetDistributedProductInfo))
+                if (uint.TryParse(System.Configuration.ConfigurationManager.AppSettings[@"SecondsTimeOutGetDistributedProductInfo"], out uint secondsTimeOutGetDistributedProductInfo))
                 {
                     // ダウンロードファイル保持分数と同様に大きすぎる数値は制限しておく。
-                    if (300 < hoursTimeOutGetDistributedProductInfo)
+                    if (300 < secondsTimeOutGetDistributedProductInfo)
                     {
                         // 制限超値以上の場合はデフォルト値。
                         SecondsTimeOutGetDistributedProductInfo = s_defaultSecondsTimeOutGetDistributedProductInfo;
@@ -147,7 +147,7 @@ namespace RalmeDor.Models.Commons
                     else
                     {
                         // 正常値。
-                        SecondsTimeOutGetDistributedProductInfo = TimeSpan.FromSeconds(hoursTimeOutGetDistributedProductInfo);
+                        SecondsTimeOutGetDistributedProductInfo = TimeSpan.FromSeconds(secondsTimeOutGetDistributedProductInfo);
                     }
                 }
                 else
@@ -217,7 +217,7 @@ namespace RalmeDor.Models.Commons
         /// <returns>ドライバー更新配信サーバURLの国パラメータ。</returns>
         private static string GetDistrServerURLParamCN2()
         {
-            string result = string.Format("CN2={0}", WindowsInfoHelper.GetISOCompanyName(System.Threading.Thread.CurrentThread.CurrentUICulture).ToUpperInvariant());
+            string result = string.Format("CN2={0}", WindowsInfoHelper.GetISOCountryName(System.Threading.Thread.CurrentThread.CurrentUICulture).ToUpperInvariant());
             LogHelper.Debug(result);
             return result;
         }

@@ -43,7 +43,7 @@ namespace RalmeDor.Models.Commons
         /// </summary>
         /// <param name="culture">カルチャ。</param>
         /// <returns>2文字の国・地域コード。国・地域のないカルチャでは空文字列。</returns>
-        public static string GetISOCompanyName(CultureInfo culture)
+        public static string GetISOCountryName(CultureInfo culture)
         {
             try
             {

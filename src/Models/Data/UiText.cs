@@ -60,16 +60,16 @@ namespace RalmeDor.Models.Data
         /// バージョンを設定する。
         /// </summary>
         /// <param name="languageTag">言語キー。</param>
-        /// <param name="name">バージョン。</param>
+        /// <param name="version">バージョン。</param>
         /// <returns>成功すれば<c>true</c>。</returns>
-        public bool SetVersion(string languageTag, string name)
+        public bool SetVersion(string languageTag, string version)
         {
             if (this._languageTagVersion.ContainsKey(languageTag))
             {
                 return false;
             }
 
-            this._languageTagVersion.Add(languageTag, name);
+            this._languageTagVersion.Add(languageTag, version);
             return true;
         }
 
@@ -96,9 +96,9 @@ namespace RalmeDor.Models.Data
         /// 説明を設定する。
         /// </summary>
         /// <param name="languageTag">言語キー。</param>
-        /// <param name="name">説明。</param>
+        /// <param name="description">説明。</param>
         /// <returns>成功すれば<c>true</c>。</returns>
-        public bool SetDescription(string languageTag, string name)
+        public bool SetDescription(string languageTag, string description)
         {
             if (this._languageTagDescription.ContainsKey(languageTag))
             {
@@ -106,7 +106,7 @@ namespace RalmeDor.Models.Data
             }
 
             // 文字列置換。
-            string replacedDescription = name.Replace("\\r\\n", Environment.NewLine);
+            string replacedDescription = description.Replace("\\r\\n", Environment.NewLine);
 
             this._languageTagDescription.Add(languageTag, replacedDescription);
             return true;
